@@ -110,7 +110,7 @@ namespace Welririx.Core.Logging.Logger
 
 		private IEnumerable<IAppender> GetEffectiveAppenders(LoggingEvent loggingEvent)
 		{
-			if (loggingEvent.Categories.Count > 0){
+			if (loggingEvent.Categories.Count > 0 && _categories.Count > 0){
 				List<IAppender> appenders = new List<IAppender>();
 				foreach (string category in loggingEvent.Categories){
 					if (!_appenderCategoryCache.ContainsKey(category)){
