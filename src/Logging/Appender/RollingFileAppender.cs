@@ -43,7 +43,7 @@ namespace Welririx.Core.Logging.Appender {
 
 		#region Private Methods
 		protected override StreamWriter GetWriter(string fileName) {
-			return base.GetWriter(GetModifiedFileName(fileName));
+			return base.GetWriter(_previousFileName = GetModifiedFileName(fileName));
 		}
 
 		#endregion Private Methods
