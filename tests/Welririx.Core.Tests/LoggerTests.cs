@@ -136,6 +136,29 @@ namespace Welririx.Core.Tests {
 			Assert.Equal(new[] { "later" }, File.ReadAllLines(file.FileName));
 		}
 
+		// Records whether each Append runs while holding the appender's lock.
+		private class LockCheckAppender : AbstractAppender {
+			public readonly List<bool> Locked = new List<bool>();
+			public LockCheckAppender() : base("lockcheck") { }
+
+			protected override void Append(LoggingEvent loggingEvent) {
+				Locked.Add(Monitor.IsEntered(SyncRoot));
+			}
+		}
+
+		[Fact]
+		public void AsyncEventsAreAppendedUnderTheAppendersLock() {
+			var logger = new DefaultLogger("Locked", LogLevel.Info);
+			var appender = new LockCheckAppender();
+			logger.AddAppender(appender);
+			var done = new ManualResetEvent(false);
+
+			logger.LogAsync(new LoggingEvent(logger.Name, "later"), r => done.Set());
+
+			Assert.True(done.WaitOne(10000));
+			Assert.Equal(new[] { true }, appender.Locked);
+		}
+
 		[Fact]
 		public void LogLevelMovesThePriorityFilterAndDebuggerFilterBlocksWithoutDebugger() {
 			var logger = (DefaultLogger)LogService.GetLogger("Filters").Logger;

@@ -94,7 +94,7 @@ namespace Welririx.Core.Logging.Appender {
 		}
 
 		private void AppendAsync(LoggingEvent loggingEvent, AsyncCallback callback) {
-			Action<LoggingEvent> appendAction = Append;
+			Action<LoggingEvent> appendAction = e => { lock (_syncRoot) Append(e); };
 
 			appendAction.BeginInvoke(loggingEvent, callback, this);
 		}
