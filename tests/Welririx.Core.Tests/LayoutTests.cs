@@ -34,6 +34,7 @@ namespace Welririx.Core.Tests {
 
 			Assert.Equal("first: 1" + Environment.NewLine + "second: two" + Environment.NewLine, Format(new TraceLayout(), loggingEvent));
 			Assert.EndsWith("Warn-: the result" + Environment.NewLine, Format(new ResultLayout(), loggingEvent));
+			Assert.EndsWith("Error-: " + Environment.NewLine, Format(new ResultLayout(), new LoggingEvent("Layouts", null, LogLevel.Error, new Exception("only"))));
 		}
 	}
 }

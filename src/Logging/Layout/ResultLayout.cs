@@ -20,7 +20,7 @@ namespace Welririx.Core.Logging.Layout
 			                               Thread.CurrentThread.ManagedThreadId, loggingEvent.Group,
 			                               loggingEvent.User, loggingEvent.Level,
 			                               loggingEvent.Code == null ? String.Empty : loggingEvent.Code.ToString(),
-			                               loggingEvent.Message.ToString()));
+			                               loggingEvent.Message));
 		}
 	}
 }
