@@ -170,7 +170,7 @@ namespace Welririx.Core.Tests {
 			logger.LogLevel = LogLevel.Debug;
 			Assert.True(logger.ShouldLog(error));
 
-			logger.Filters.Insert(0, new DebuggerFilter("debugger"));
+			logger.Filters.Add(new DebuggerFilter("debugger"));
 			Assert.False(logger.ShouldLog(error));
 		}
 

@@ -168,7 +168,7 @@ namespace Welririx.Core.Logging.Logger
 			bool log = false;
 			foreach (ILogFilter filter in _filters){
 				bool result = filter.Filter(loggingEvent);
-				log |= result;
+				log = result;
 				if (!log) break;
 			}
 			return log;
