@@ -27,6 +27,14 @@ namespace Welririx.Core.Tests {
 		}
 
 		[Fact]
+		public void BasicAndResultLayoutsWriteTheHourOfTheDay() {
+			var afternoon = new LoggingEvent(new LoggingEvent.LoggingEventData { Message = "late", TimeStamp = new DateTime(2026, 12, 11, 14, 5, 0) });
+
+			Assert.StartsWith("[11/12/26, 14:05:00.000]", Format(new BasicLayout(), afternoon));
+			Assert.StartsWith("[11/12/26, 14:05:00.000]", Format(new ResultLayout(), afternoon));
+		}
+
+		[Fact]
 		public void TraceLayoutWritesPropertiesAndResultLayoutTheMessage() {
 			var loggingEvent = new LoggingEvent("Layouts", "the result", LogLevel.Warn);
 			loggingEvent.AddProperty("first", 1);

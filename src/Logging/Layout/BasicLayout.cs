@@ -20,7 +20,7 @@ namespace Welririx.Core.Logging.Layout {
 
 		#endregion Public Properties
 
-		private string _logDateFormat = "dd/MM/yy, hh:mm:ss.fff";
+		private string _logDateFormat = "dd/MM/yy, HH:mm:ss.fff";
 		private const string _logFormat = "[{0}][{1}] ({2}){3}: {4}-{5}: {6}";
 
 		#region Private Methods

@@ -7,7 +7,7 @@ namespace Welririx.Core.Logging.Layout
 	public class ResultLayout : ILayout
 	{
 		private const string _logFormat = "[{0}][{1}] ({2}){3}: {4}-{5}: {6}";
-		private string _logDateFormat = "dd/MM/yy, hh:mm:ss.fff";
+		private string _logDateFormat = "dd/MM/yy, HH:mm:ss.fff";
 
 		public string LogFormat { get { return _logFormat; } }
 		public string LogDateFormat { get { return _logDateFormat; } set { _logDateFormat = value; } }
