@@ -2,13 +2,6 @@ using System.Globalization;
 using Welririx.Core.Logging.Layout;
 using System;
 using System.IO;
-using System.Runtime.CompilerServices;
-using System.Runtime.ConstrainedExecution;
-using System.Runtime.ExceptionServices;
-using System.Runtime.Versioning;
-using System.Security;
-using System.Security.Permissions;
-using System.Security.Principal;
 
 namespace Welririx.Core.Logging.Appender {
 	public abstract class AbstractAppender : IAppender {
