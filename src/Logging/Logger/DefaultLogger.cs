@@ -167,8 +167,7 @@ namespace Welririx.Core.Logging.Logger
 		{
 			bool log = false;
 			foreach (ILogFilter filter in _filters){
-				bool result = filter.Filter(loggingEvent);
-				log = result;
+				log = filter.Filter(loggingEvent);
 				if (!log) break;
 			}
 			return log;
