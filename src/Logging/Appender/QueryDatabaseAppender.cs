@@ -52,20 +52,20 @@ namespace Welririx.Core.Logging.Appender {
 		/// <param name="cmd"></param>
 		/// <param name="loggingEvent"></param>
 		// ReSharper disable SuggestBaseTypeForParameter
-		private static void AssignPropertyValues(IDbCommand cmd, LoggingEvent log, IDictionary<string, string> parameterDictionary) {
+		private static void AssignPropertyValues(IDbCommand cmd, LoggingEvent loggingEvent, IDictionary<string, string> parameterDictionary) {
 			// ReSharper restore SuggestBaseTypeForParameter
 			IDbDataParameter parameter = GetParameterByName(cmd, "THREAD", parameterDictionary);
-			parameter.Value = log.ThreadName;
+			parameter.Value = loggingEvent.ThreadName;
 
 			parameter = GetParameterByName(cmd, "DATESTARTED", parameterDictionary);
-			if (log.Properties.ContainsKey("DATESTARTED"))
-				parameter.Value = log.Properties["DATESTARTED"];
+			if (loggingEvent.Properties.ContainsKey("DATESTARTED"))
+				parameter.Value = loggingEvent.Properties["DATESTARTED"];
 			else
 				parameter.Value = DBNull.Value;
 
 			parameter = GetParameterByName(cmd, "DATECOMPLETED", parameterDictionary);
-			if (log.Properties.ContainsKey("DATECOMPLETED"))
-				parameter.Value = log.Properties["DATECOMPLETED"];
+			if (loggingEvent.Properties.ContainsKey("DATECOMPLETED"))
+				parameter.Value = loggingEvent.Properties["DATECOMPLETED"];
 			else
 				parameter.Value = DBNull.Value;
 
@@ -76,14 +76,14 @@ namespace Welririx.Core.Logging.Appender {
 			// If we decide to do a direct insert instead of an ORM, then we can actually create remappings of
 			//	these fields to longer columns
 			parameter = GetParameterByName(cmd, "SENDER", parameterDictionary);
-			if (log.Properties.ContainsKey("SENDER"))
-				parameter.Value = log.Properties["SENDER"].ToString();
+			if (loggingEvent.Properties.ContainsKey("SENDER"))
+				parameter.Value = loggingEvent.Properties["SENDER"].ToString();
 			else
 				parameter.Value = DBNull.Value;
 
 			parameter = GetParameterByName(cmd, "COMMAND", parameterDictionary);
-			if (log.Properties.ContainsKey("COMMAND")) {
-				string value = log.Properties["COMMAND"].ToString();
+			if (loggingEvent.Properties.ContainsKey("COMMAND")) {
+				string value = loggingEvent.Properties["COMMAND"].ToString();
 				if (value.Length > 4000) {
 					value = value.Substring(0, 4000);
 				}
@@ -94,8 +94,8 @@ namespace Welririx.Core.Logging.Appender {
 			}
 
 			parameter = GetParameterByName(cmd, "PARAMETERS", parameterDictionary);
-			if (log.Properties.ContainsKey("PARAMETERS")) {
-				var dictionary = log.Properties["PARAMETERS"] as IDictionary<string, object>;
+			if (loggingEvent.Properties.ContainsKey("PARAMETERS")) {
+				var dictionary = loggingEvent.Properties["PARAMETERS"] as IDictionary<string, object>;
 				if (dictionary != null) {
 					string value = DictionaryToString(dictionary);
 					if (value.Length > 4000) {
